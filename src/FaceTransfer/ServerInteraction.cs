@@ -130,7 +130,7 @@ namespace FaceTransfer
 
     }
 
-    class AttendanceMachineDAO
+    public class AttendanceMachineDAO
     {
         /// <summary>
         /// Overwrites every column for the matching machine_id, so unset fields on the object are
@@ -252,7 +252,7 @@ namespace FaceTransfer
         }
     }
 
-    class ConnectionClass
+    public class ConnectionClass
     {
         /// <summary>
         /// Static, so every ConnectionClass instance shares the last connection Connection()
@@ -266,10 +266,10 @@ namespace FaceTransfer
         private static string password;
         public MySqlConnection Connection()
         {
-            server = "db-server.example";
+            server = Environment.GetEnvironmentVariable("HRMS_DB_SERVER") ?? "db-server.example";
             database = "hrms";
-            uid = "<db-user>";
-            password = "<db-password>";
+            uid = Environment.GetEnvironmentVariable("HRMS_DB_USER") ?? "<db-user>";
+            password = Environment.GetEnvironmentVariable("HRMS_DB_PASSWORD") ?? "<db-password>";
 
             string connectionString;
             connectionString = "SERVER=" + server + ";" + "DATABASE=" + database + ";" + "UID=" + uid + ";" + "PASSWORD=" + password + ";";

@@ -1,6 +1,6 @@
 namespace FaceTransfer
 {
-    class TransferFace
+    public class TransferFace
     {
 		private string machineId;
 		private string serialNumber;

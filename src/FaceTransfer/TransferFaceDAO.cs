@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace FaceTransfer
 {
-    class TransferFaceDAO
+    public class TransferFaceDAO
     {
 		public TransferFace.MachineInfo GetMachine(string emp, MySqlConnection connection)
 		{

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace NorvaLia
 {
-    internal class RegisteredUsers
+    public class RegisteredUsers
     {
         /// <summary>
         /// Lists machines on which the employee's serial number is registered and not marked

@@ -3,7 +3,7 @@ using MySql.Data.MySqlClient;
 
 namespace NorvaLia
 {
-    internal class SaveTemplate
+    public class SaveTemplate
     {
         /// <summary>
         /// Inserts a template only when no row exists for the serial number, active or not, so an
