@@ -86,10 +86,8 @@ namespace NorvaLia
             return retMachineConnect;
         }
 
-        public delegate void CallBack();
         /// <summary>
-        /// Always returns 0 and is not the CallBack signature, so it cannot be passed as
-        /// pFuncTotalDone.
+        /// Always returns 0; has the CallBack signature, so it can be passed as pFuncTotalDone.
         /// </summary>
         public int BeCalled(uint nTotal, uint nDone)
         {

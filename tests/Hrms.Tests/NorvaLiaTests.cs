@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using FaceTransfer;
 using MySql.Data.MySqlClient;
 using NorvaLia;
 using Xunit;
@@ -65,6 +66,32 @@ namespace Hrms.Tests
                 saveTemplate.SaveInDatabase(connection, "T9", "third");
                 Assert.Equal(2L, Db.Exec(connection, "SELECT COUNT(*) FROM hrms.attendance_machine_face_templates WHERE serial_no = @p0", "T9"));
             }
+        }
+
+        [Fact]
+        public void ExecutesADeviceCommand()
+        {
+            string deviceInfo = new AttendanceMachine("M10", "127.0.0.10", 5005).GetDeviceInfo();
+            MachineConnectivity machineConnectivity = new MachineConnectivity();
+            string command = "GetDeviceInfo()";
+            string reply = null;
+            uint replyLength = 0;
+
+            Assert.Equal(0, machineConnectivity.ExecuteCommad(deviceInfo, deviceInfo.Length, command, command.Length, ref reply, ref replyLength, machineConnectivity.BeCalled));
+            Assert.Equal(command, reply);
+            Assert.Equal((uint)command.Length, replyLength);
+        }
+
+        [Fact]
+        public void ANullCommandIsCancelled()
+        {
+            string deviceInfo = new AttendanceMachine("M10", "127.0.0.10", 5005).GetDeviceInfo();
+            MachineConnectivity machineConnectivity = new MachineConnectivity();
+            string reply = null;
+            uint replyLength = 0;
+
+            Assert.Throws<OperationCanceledException>(() =>
+                machineConnectivity.ExecuteCommad(deviceInfo, deviceInfo.Length, null, 0, ref reply, ref replyLength, machineConnectivity.BeCalled));
         }
     }
 }
