@@ -268,8 +268,8 @@ namespace FaceTransfer
         {
             server = Environment.GetEnvironmentVariable("HRMS_DB_SERVER") ?? "db-server.example";
             database = "hrms";
-            uid = Environment.GetEnvironmentVariable("HRMS_DB_USER") ?? "<db-user>";
-            password = Environment.GetEnvironmentVariable("HRMS_DB_PASSWORD") ?? "<db-password>";
+            uid = Environment.GetEnvironmentVariable("HRMS_DB_USER");
+            password = Environment.GetEnvironmentVariable("HRMS_DB_PASSWORD");
 
             string connectionString;
             connectionString = "SERVER=" + server + ";" + "DATABASE=" + database + ";" + "UID=" + uid + ";" + "PASSWORD=" + password + ";";

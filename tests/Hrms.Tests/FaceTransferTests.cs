@@ -46,6 +46,25 @@ namespace Hrms.Tests
         }
 
         [Fact]
+        public void WithoutTheSettingsThereIsNoUserOrPassword()
+        {
+            string user = Environment.GetEnvironmentVariable("HRMS_DB_USER");
+            string password = Environment.GetEnvironmentVariable("HRMS_DB_PASSWORD");
+            try
+            {
+                Environment.SetEnvironmentVariable("HRMS_DB_USER", null);
+                Environment.SetEnvironmentVariable("HRMS_DB_PASSWORD", null);
+                MySqlConnectionStringBuilder settings = new MySqlConnectionStringBuilder(new ConnectionClass().Connection().ConnectionString);
+                Assert.Equal(("", ""), (settings.UserID, settings.Password));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HRMS_DB_USER", user);
+                Environment.SetEnvironmentVariable("HRMS_DB_PASSWORD", password);
+            }
+        }
+
+        [Fact]
         public void TheSamePunchAgainLeavesOneRow()
         {
             using (MySqlConnection connection = Db.Open())
