@@ -180,9 +180,14 @@ namespace FaceTransfer
 
             if (myReader != null)
             {
-                list = getAttendanceMachineList(myReader);
-
-                myReader.Close();
+                try
+                {
+                    list = getAttendanceMachineList(myReader);
+                }
+                finally
+                {
+                    myReader.Close();
+                }
             }
 
             return list;
@@ -240,10 +245,9 @@ namespace FaceTransfer
         {
             string machineId = reader.IsDBNull(0) ? "" : reader.GetString("machine_id");
             string machineIp = reader.IsDBNull(1) ? "" : reader.GetString("machine_ip");
-            // GetInt16 limits port and site values to at most 32767.
-            int portNumber = reader.IsDBNull(2) ? 0 : reader.GetInt16("port_number");
+            int portNumber = reader.IsDBNull(2) ? 0 : reader.GetInt32("port_number");
             string machineName = reader.IsDBNull(3) ? "" : reader.GetString("machine_name");
-            int siteId = reader.IsDBNull(4) ? 0 : reader.GetInt16("site_id");
+            int siteId = reader.IsDBNull(4) ? 0 : reader.GetInt32("site_id");
             string status = reader.IsDBNull(5) ? "" : reader.GetString("status");
             // A null sync date becomes DateTime.MinValue, which update writes back.
             DateTime lastSyncDate = reader.IsDBNull(6) ? default(DateTime) : reader.GetDateTime("last_sync_date");

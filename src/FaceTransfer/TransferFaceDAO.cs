@@ -22,17 +22,22 @@ namespace FaceTransfer
 			// Execute the query
 			MySqlDataReader rdr = cmd.ExecuteReader();
 
-			// Process the result set
-			if (rdr.Read())
+			try
 			{
-				// Fetch the machine IP and port number from the result set
-				machineInfo.MachineIp = rdr.GetString("machine_ip");
-				// A NULL port_number or machine_ip in the matched row throws here.
-				machineInfo.PortNumber = rdr.GetInt32("port_number");
+				// Process the result set
+				if (rdr.Read())
+				{
+					// Fetch the machine IP and port number from the result set
+					machineInfo.MachineIp = rdr.GetString("machine_ip");
+					// A NULL port_number or machine_ip in the matched row throws here.
+					machineInfo.PortNumber = rdr.GetInt32("port_number");
+				}
 			}
-
-			// Close the reader
-			rdr.Close();
+			finally
+			{
+				// Close the reader
+				rdr.Close();
+			}
 
 			// Returns an empty MachineInfo, not null, when nothing matched.
 			return machineInfo;

@@ -108,6 +108,10 @@ namespace Hrms.Tests
                 AttendanceMachine empty = anySite.Single(m => m.MachineId == "M3B");
                 Assert.Equal(("127.0.0.3", 0, "", 0, "", DateTime.MinValue),
                     (empty.MachineIp, empty.PortNumber, empty.MachineName, empty.SiteId, empty.Status, empty.LastSyncDate));
+
+                AddMachine(connection, "M3C", "127.0.0.30", 40000, "Dock", 40000);
+                AttendanceMachine dock = Assert.Single(dao.getAttendanceMachineDetails(connection, "40000", "127.0.0.30"));
+                Assert.Equal((40000, 40000), (dock.PortNumber, dock.SiteId));
             }
         }
 
