@@ -213,10 +213,10 @@ namespace FaceTransfer
                 {
                     string employeeId = reader["serial_number"].ToString();
 
-                    Attendance A1 = new Attendance();
-                    A1.AcNo = employeeId;
+                    Attendance employee = new Attendance();
+                    employee.AcNo = employeeId;
 
-                    employees.Add(A1);
+                    employees.Add(employee);
                     employeeCount++;
                 }
             }

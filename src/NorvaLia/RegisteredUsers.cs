@@ -31,7 +31,7 @@ namespace NorvaLia
         /// </summary>
         public DataTable GetTemplateEmpwise(string empId, MySqlConnection connection)
         {
-            DataTable dtregisteredUsers = new DataTable();
+            DataTable dtTemplates = new DataTable();
             string query = "Select * from attendance_machine_face_templates a where a.serial_no = @SerialNumber and is_active = 1 ";
 
             MySqlCommand cmd = new MySqlCommand(query, connection);
@@ -39,9 +39,9 @@ namespace NorvaLia
 
             MySqlDataAdapter sda = new MySqlDataAdapter();
             sda.SelectCommand = cmd;
-            sda.Fill(dtregisteredUsers);
+            sda.Fill(dtTemplates);
 
-            return dtregisteredUsers;
+            return dtTemplates;
         }
         /// <summary>
         /// Ids are split on commas only, so spaces around an id stay part of it; an empty string
@@ -49,7 +49,7 @@ namespace NorvaLia
         /// </summary>
         public DataTable GetFaceTemplates(MySqlConnection connection,string empIds)
         {
-            DataTable dtRegisteredUsers = new DataTable();
+            DataTable dtFaceTemplates = new DataTable();
 
             // Convert employeeIds string into individual serial numbers
             string[] serialNumbers = empIds.Split(','); // Assuming employeeIds are separated by commas
@@ -79,9 +79,9 @@ namespace NorvaLia
 
             MySqlDataAdapter sda = new MySqlDataAdapter();
             sda.SelectCommand = cmd;
-            sda.Fill(dtRegisteredUsers);
+            sda.Fill(dtFaceTemplates);
 
-            return dtRegisteredUsers;
+            return dtFaceTemplates;
         }
 
     }
